@@ -121,7 +121,7 @@ internal sealed class ProviderImplementation : IProviderAdapter
             DisplayPaymentDetails = new ProviderAction.DisplayPaymentDetailsActionDto
             {
                 Type = PaymentDetailsType.Card,
-                Bank = paymentDetails.Bank.Code,
+                Bank = bank,
                 Card = MapCard(paymentDetails.Card),
                 Phone = MapPhone(paymentDetails.Card),
                 BankAccount = MapBankAccount(paymentDetails.Card),
@@ -241,6 +241,7 @@ internal sealed class ProviderImplementation : IProviderAdapter
 
         if (!Guid.TryParse(webhookNotification.Order.ExternalId, out Guid externalId))
         {
+            CallbackHandlingLogs.AttemptIdParseFailed(_logger, ProviderCode.Value, callback.Body);
             return Task.FromResult(new CallbackEvent
             {
                 ProviderCode = ProviderCode,

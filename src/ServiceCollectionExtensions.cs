@@ -21,7 +21,7 @@ public static class ServiceCollectionExtensions
         Action<IHttpClientBuilder>? configureHttpClient = null)
     {
         ArgumentNullException.ThrowIfNull(configuration);
-        string? baseUrl = configuration[configSectionName + ":BaseUrl"];
+        string? baseUrl = configuration[configSectionName + ":BaseAddress"];
         
         services.AddTransient(sp => new LoggingHttpMessageHandler(
             sp.GetRequiredService<ILogger<LoggingHttpMessageHandler>>(),
