@@ -29,6 +29,6 @@ namespace SYRENO.Primitives.Results
 
     public static class Result
     {
-        public static Result<T> Failure<T>(Error error) => new(default, error ?? throw new ArgumentNullException(nameof(error)));
+        public static Result<T> Failure<T>(Error error) => new(default, error);
     }
 }
