@@ -69,6 +69,10 @@ internal sealed class ProviderImplementation : IProviderAdapter
                 var order = response.Result.Order;
                 
                 Result<CurrencyCode> currencyResult  = CurrencyCode.Create(order.Currency.Code);
+                if (currencyResult.IsFailure)
+                {
+                    return ResponseHelper.Error(currencyResult.Error.Code, currencyResult.Error.Message);
+                }
                 
                 Result<string> bankResult = MapBankCode(order.PaymentInstrument.Bank.Code);
                 if (bankResult.IsFailure)
@@ -94,7 +98,7 @@ internal sealed class ProviderImplementation : IProviderAdapter
 
             return response != null && response.ErrorCode == "Order.NoAvailablePaymentInstrument"
                 ? ResponseHelper.Declined(response.ErrorCode, response.ErrorMessage, response.RawResponse)
-                : ResponseHelper.Error(response.ErrorCode ?? "Api.Error", response.ErrorMessage);
+                : ResponseHelper.Error(response?.ErrorCode ?? "Api.Error", response?.ErrorMessage);
         }
         catch (Exception e)
         {
@@ -204,7 +208,15 @@ internal sealed class ProviderImplementation : IProviderAdapter
         
         CallbackHandlingLogs.RawCallbackBody(_logger, ProviderCode.Value, callback.Body);
 
-        WebhookNotification? webhookNotification = JsonSerializer.Deserialize<WebhookNotification>(callback.Body);
+        WebhookNotification? webhookNotification;
+        try
+        {
+            webhookNotification = JsonSerializer.Deserialize<WebhookNotification>(callback.Body);
+        }
+        catch (JsonException)
+        {
+            webhookNotification = null;
+        }
         
         if (webhookNotification == null)
         {

@@ -17,7 +17,7 @@ internal static partial class CallbackHandlingLogs
         string rawBody);
 
     /// <summary>
-    /// Logged when the body parsed as JSON but produced a null object, for example a literal null
+    /// Logged when the body is not valid JSON or produced a null object, for example a literal null
     /// body.
     /// </summary>
     [LoggerMessage(

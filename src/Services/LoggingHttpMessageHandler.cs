@@ -10,9 +10,9 @@ namespace WelneLor.Services;
 public partial class LoggingHttpMessageHandler(ILogger<LoggingHttpMessageHandler> logger, ProviderCode providerCode) : DelegatingHandler
 {
     /// <summary>
-    /// Every request body and every response body is written to the log at Information level,
-    /// tagged with the provider code, so card numbers, holder names and tokens in bodies end up in
-    /// logs.
+    /// Every request body and every response body is written to the log at Debug level, tagged
+    /// with the provider code, so card numbers and holder names in bodies reach logs only when Debug
+    /// is enabled for this category.
     /// </summary>
     protected override async Task<HttpResponseMessage> SendAsync(
         HttpRequestMessage request,
@@ -39,9 +39,9 @@ public partial class LoggingHttpMessageHandler(ILogger<LoggingHttpMessageHandler
         return response;
     }
 
-    [LoggerMessage(LogLevel.Information, Message = "{ProviderCode} Request Body: {Body}")]
+    [LoggerMessage(LogLevel.Debug, Message = "{ProviderCode} Request Body: {Body}")]
     private partial void LogSendingRequestWithContent(string providerCode, string body);
 
-    [LoggerMessage(LogLevel.Information, Message = "{ProviderCode} HTTP Response: {StatusCode} {Body}")]
+    [LoggerMessage(LogLevel.Debug, Message = "{ProviderCode} HTTP Response: {StatusCode} {Body}")]
     private partial void LogResponseWithContent(string providerCode, HttpStatusCode statusCode, string body);
 }

@@ -59,14 +59,14 @@ public sealed class TordaVanApiClient : IDisposable
     }
     
     /// <summary>
-    /// Called on every CreateOrderAsync, so the Accept header gains another application/json entry
-    /// each call and the shared default headers change for all concurrent users of this client.
+    /// Called on every CreateOrderAsync with that request's own headers, so the shared default
+    /// headers of this client stay untouched for its concurrent users.
     /// </summary>
-    private void ConfigureHttpClient(string apiToken)
+    private static void ConfigureHttpClient(HttpRequestHeaders headers, string apiToken)
     {
-        _httpClient.DefaultRequestHeaders.Authorization = 
+        headers.Authorization = 
             new AuthenticationHeaderValue("Bearer", apiToken);
-        _httpClient.DefaultRequestHeaders.Accept.Add(
+        headers.Accept.Add(
             new MediaTypeWithQualityHeaderValue("application/json"));
     }
 
@@ -85,16 +85,17 @@ public sealed class TordaVanApiClient : IDisposable
     {
         ArgumentNullException.ThrowIfNull(request, nameof(request));
         
-        // The token passed per call replaces the bearer token on the client's default headers, not
-        // on this single request.
-        ConfigureHttpClient(apiToken);
+        // The token passed per call is the bearer token of this single request.
+        var message = new HttpRequestMessage(HttpMethod.Post, "/api/Orders")
+        {
+            Content = JsonContent.Create(request, options: _jsonOptions)
+        };
+        ConfigureHttpClient(message.Headers, apiToken);
 
         try
         {
-            HttpResponseMessage? response = await _httpClient.PostAsJsonAsync(
-                "/api/Orders",
-                request,
-                _jsonOptions,
+            HttpResponseMessage? response = await _httpClient.SendAsync(
+                message,
                 cancellationToken);
 
             // Any 2xx status is treated as success and the body is read as a bare Order, not as an

@@ -33,15 +33,17 @@ public class ModelTests
     }
 
     [Fact]
-    public async Task ApiClientOnItsOwnSendsTheCallsTokenAndReadsAnErrorWithoutList()
+    public async Task ApiClientOnItsOwnSendsTheCallsTokenOnThatRequestAndReadsAnErrorWithoutList()
     {
         var gateway = new GatewayHandler(HttpStatusCode.BadRequest, """{"title":"Bad Request"}""");
-        using var client = new TordaVanApiClient(new HttpClient(gateway) { BaseAddress = new Uri("http://gateway.test") });
+        var httpClient = new HttpClient(gateway) { BaseAddress = new Uri("http://gateway.test") };
+        using var client = new TordaVanApiClient(httpClient);
 
         var response = await client.CreateOrderAsync("call-token", new OrderRequest { Currency = "RUB", Amount = 10m });
 
         Assert.Equal("http://gateway.test/api/Orders", gateway.Request!.RequestUri!.ToString());
         Assert.Equal("Bearer call-token", gateway.Request.Headers.Authorization!.ToString());
+        Assert.Null(httpClient.DefaultRequestHeaders.Authorization);
         Assert.Null(response.Result);
         Assert.Equal("Api.Error", response.ErrorCode);
         Assert.Equal("""{"title":"Bad Request"}""", response.RawResponse);

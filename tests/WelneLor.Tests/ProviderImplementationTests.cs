@@ -118,15 +118,16 @@ public class ProviderImplementationTests
     }
 
     [Fact]
-    public async Task GatewayTrafficIsLoggedWithTheProviderCode()
+    public async Task GatewayTrafficIsLoggedWithTheProviderCodeAtDebugOnly()
     {
         var (adapter, logs) = TestHost.Start(new GatewayHandler(HttpStatusCode.OK, Order(CardInstrument)));
 
         await adapter.ExecuteAsync(Request("tordavan_card"), default);
 
-        var messages = logs.GetSnapshot().Select(record => record.Message).ToList();
-        Assert.Contains(messages, message => message.StartsWith("tordavan Request Body: {\"currency\":\"RUB\""));
-        Assert.Contains(messages, message => message.StartsWith($"tordavan HTTP Response: OK {{\"id\":\"{OrderId}\""));
+        var traffic = logs.GetSnapshot().Where(record => record.Message.StartsWith("tordavan ")).ToList();
+        Assert.Contains(traffic, record => record.Message.StartsWith("tordavan Request Body: {\"currency\":\"RUB\""));
+        Assert.Contains(traffic, record => record.Message.StartsWith($"tordavan HTTP Response: OK {{\"id\":\"{OrderId}\""));
+        Assert.All(traffic, record => Assert.Equal(LogLevel.Debug, record.Level));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Net;
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Testing;
 using SYRENO.ShardController.ProviderAdapter;
 using SYRENO.Types.Codes;
@@ -45,7 +46,7 @@ internal static class TestHost
             ["TordaVan:BankMapping:ALFA"] = "Alfa-Bank",
         }).Build();
 
-        var services = new ServiceCollection().AddFakeLogging();
+        var services = new ServiceCollection().AddLogging(logging => logging.SetMinimumLevel(LogLevel.Debug)).AddFakeLogging();
         services.AddTordaVanApiClient(configuration, new ProviderCode("tordavan"),
             configureHttpClient: builder => builder.ConfigurePrimaryHttpMessageHandler(() => gateway));
         var provider = services.BuildServiceProvider(validateScopes: true);
