@@ -23,7 +23,7 @@ public partial class LoggingHttpMessageHandler(ILogger<LoggingHttpMessageHandler
         if (request.Content != null)
         {
             // Reading the request content here happens before the base handler sends it, so the
-            // content must be readable more than once; buffered JSON content from PostAsJsonAsync
+            // content must be readable more than once; the JsonContent that TordaVanApiClient sends
             // is.
             string contentStr = await request.Content.ReadAsStringAsync(cancellationToken);
             LogSendingRequestWithContent(providerCode.Value, contentStr);

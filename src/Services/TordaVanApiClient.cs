@@ -62,7 +62,7 @@ public sealed class TordaVanApiClient : IDisposable
     /// Called on every CreateOrderAsync with that request's own headers, so the shared default
     /// headers of this client stay untouched for its concurrent users.
     /// </summary>
-    private static void ConfigureHttpClient(HttpRequestHeaders headers, string apiToken)
+    private static void ConfigureRequestHeaders(HttpRequestHeaders headers, string apiToken)
     {
         headers.Authorization = 
             new AuthenticationHeaderValue("Bearer", apiToken);
@@ -90,7 +90,7 @@ public sealed class TordaVanApiClient : IDisposable
         {
             Content = JsonContent.Create(request, options: _jsonOptions)
         };
-        ConfigureHttpClient(message.Headers, apiToken);
+        ConfigureRequestHeaders(message.Headers, apiToken);
 
         try
         {
@@ -102,10 +102,10 @@ public sealed class TordaVanApiClient : IDisposable
             // OrderResponse wrapper.
             if (response.IsSuccessStatusCode)
             {
-                Order? orderResponse = await response.Content.ReadFromJsonAsync<Order>(_jsonOptions, cancellationToken);
+                Order? order = await response.Content.ReadFromJsonAsync<Order>(_jsonOptions, cancellationToken);
                 // A JSON literal null body deserializes to null; the raw text is still returned
                 // for diagnosis.
-                if (orderResponse == null)
+                if (order == null)
                 {
                     return new ApiResponse<OrderResponse>()
                     {
@@ -116,7 +116,7 @@ public sealed class TordaVanApiClient : IDisposable
                 }
                 return new ApiResponse<OrderResponse>
                 {
-                    Result = new OrderResponse() { Order = orderResponse },
+                    Result = new OrderResponse() { Order = order },
                     RawResponse = await response.Content.ReadAsStringAsync(cancellationToken)
                 };
             }
