@@ -159,14 +159,14 @@ internal sealed class ProviderImplementation : IProviderAdapter
     }
 
     private static ProviderAction.PaymentDetails.PhonePaymentDetails? MapPhone(
-        Models.CardInfo? paymentDetailsPhone)
+        Models.CardInfo? paymentDetailsCard)
     {
-        if (paymentDetailsPhone == null || paymentDetailsPhone.Phone == null)
+        if (paymentDetailsCard == null || paymentDetailsCard.Phone == null)
         {
             return null;
         }
         
-        return new ProviderAction.PaymentDetails.PhonePaymentDetails(paymentDetailsPhone.Phone.Value, paymentDetailsPhone.HolderName);
+        return new ProviderAction.PaymentDetails.PhonePaymentDetails(paymentDetailsCard.Phone.Value, paymentDetailsCard.HolderName);
     }
 
     private static ProviderAction.PaymentDetails.BankAccountPaymentDetails? MapBankAccount(
