@@ -118,7 +118,7 @@ internal sealed class ProviderImplementation : IProviderAdapter
 
         var paymentDetails = order.PaymentInstrument;
         
-        var action = new ProviderAction.ProviderActionDto
+        return new ProviderAction.ProviderActionDto
         {
             Type = ProviderAction.ProviderActionType.DisplayPaymentDetails,
             Redirect = redirectAction,
@@ -133,7 +133,6 @@ internal sealed class ProviderImplementation : IProviderAdapter
                 Deeplink = null
             }
         };
-        return action;
     }
 
     private static ProviderAction.PaymentDetails.QrPaymentDetails? MapQr(

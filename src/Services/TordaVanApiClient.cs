@@ -26,11 +26,10 @@ public sealed class TordaVanApiClient : IDisposable
         if (string.IsNullOrWhiteSpace(apiToken))
             throw new ArgumentException("API токен не может быть пустым", nameof(apiToken));
 
-        var httpClient = new HttpClient
+        _httpClient = new HttpClient
         {
             BaseAddress = baseUrl ?? new Uri("https://core.tordavan.org")
         };
-        _httpClient = httpClient;
         // Camel-case names, nulls omitted on write, and enums as camel-case strings or integers;
         // both constructors must keep these options identical.
         _jsonOptions = new JsonSerializerOptions
